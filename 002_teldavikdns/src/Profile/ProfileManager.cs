@@ -308,7 +308,7 @@ namespace teldavik.dns.Profile
             {   // no child's profile, only: start as parent
                 _currentProfile = makeParentProfile();
             }
-            RaiseProfileChangedEvent(new ProfileChangedEventArgs(false, _currentProfile));
+            RaiseProfileChangedEvent(new ProfileChangedEventArgs(_currentProfile.isParentMode, _currentProfile));
             return true;
         }
 
