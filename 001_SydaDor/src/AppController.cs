@@ -436,6 +436,20 @@ namespace SydaDor
         [Outlet]
         AppKit.NSMenu statusMenu { get; set; }
 
+        /// <summary>
+        /// Opens the About window, creating its controller on first use.
+        /// </summary>
+        [Action("aboutAction:")]
+        void aboutAction(NSObject sender)
+        {
+            if (_aboutController == null)
+            {
+                _aboutController = new Views.AboutController();
+            }
+            _aboutController.appController = this;
+            showWindow(_aboutController);
+        }
+
         [Action("accessAction:")]
         void accessAction(NSObject sender)
         {
@@ -474,7 +488,7 @@ namespace SydaDor
                 // restore.
                 _dnsConfigManager.restoreDefaultConfiguration(false);
 
-                _profileManager.profile_storage -= "_default_";
+                _profileManager.remove_profile_storage("_default_");
                 MacOSSpecific.StartAtLogin(NSBundle.MainBundle, false, MacOSSpecific.TContextMode.CtxBundle);
 
                 // The trailing slash is trimmed so the move acts on the bundle folder itself.

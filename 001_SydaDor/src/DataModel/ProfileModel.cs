@@ -83,7 +83,7 @@ namespace SydaDor.DataModel
 				this.WillChangeValue ("Age");
 
 				// Enum.Parse accepts only a member name or number of AgeDefinition, such as
-				// "age_12"; any other text throws and the stored age stays as it was.
+				// "FromYear12"; any other text throws and the stored age stays as it was.
 				this._innerProfile.age = (Profile.AgeDefinition)Enum.Parse (typeof(Profile.AgeDefinition), value);
 				this.DidChangeValue ("Age");
 			}
@@ -94,16 +94,16 @@ namespace SydaDor.DataModel
 		{
 			get 
 			{ 
-				// Maps the age to a popup position: None 0, age_6 1, age_12 2, age_16 3; any other
-				// value reads as 1.
+				// Maps the age to a popup position: FromYear0 0, FromYear6 1, FromYear12 2,
+				// FromYear16 3; any other value reads as 1.
 				switch (this._innerProfile.age) {
-				case Profile.AgeDefinition.None:
+				case Profile.AgeDefinition.FromYear0:
 					return 0;
-				case Profile.AgeDefinition.age_6:
+				case Profile.AgeDefinition.FromYear6:
 					return 1;
-				case Profile.AgeDefinition.age_12:
+				case Profile.AgeDefinition.FromYear12:
 					return 2;
-				case Profile.AgeDefinition.age_16:
+				case Profile.AgeDefinition.FromYear16:
 					return 3;
 				}
 				return 1;
@@ -111,22 +111,22 @@ namespace SydaDor.DataModel
 			set 
 			{
 				this.WillChangeValue ("AgeIndex");
-				// Inverse of the getter; an index outside 0 to 3, such as 7, stores age_6.
+				// Inverse of the getter; an index outside 0 to 3, such as 7, stores FromYear6.
 				switch (value) {
 				case 0:
-					this._innerProfile.age = Profile.AgeDefinition.None;
+					this._innerProfile.age = Profile.AgeDefinition.FromYear0;
 					break;
 				case 1:
-					this._innerProfile.age = Profile.AgeDefinition.age_6;
+					this._innerProfile.age = Profile.AgeDefinition.FromYear6;
 					break;
 				case 2:
-					this._innerProfile.age = Profile.AgeDefinition.age_12;
+					this._innerProfile.age = Profile.AgeDefinition.FromYear12;
 					break;
 				case 3:
-					this._innerProfile.age = Profile.AgeDefinition.age_16;
+					this._innerProfile.age = Profile.AgeDefinition.FromYear16;
 					break;
 				default:
-					this._innerProfile.age = Profile.AgeDefinition.age_6;
+					this._innerProfile.age = Profile.AgeDefinition.FromYear6;
 					break;
 				}
 				this.DidChangeValue ("AgeIndex");

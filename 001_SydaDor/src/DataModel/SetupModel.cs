@@ -28,7 +28,7 @@ namespace SydaDor.DataModel
 
 		/// <summary>
 		/// Defaults before the user chooses are no autostart, start into the child profile and age
-		/// age_12. The password, own question and answer stay null and the question index stays 0
+		/// FromYear12. The password, own question and answer stay null and the question index stays 0
 		/// until they are bound.
 		/// </summary>
 		public SetupModel(ProfileManager profileManager)
@@ -36,14 +36,14 @@ namespace SydaDor.DataModel
 			this._profileManager = profileManager;
 			this._autostart = false;
 			this._startIntoChildProfile = true;
-			this._age = Profile.AgeDefinition.age_12;
+			this._age = Profile.AgeDefinition.FromYear12;
 		}
 
 		/// <summary>
 		/// Must run after the bindings have filled the fields; only AdminPassword is passed on, not
 		/// AdminPasswordConfirm.
 		/// </summary>
-		public void createInitialProfilFromSetup(Config.DnsConfigManager dnsConfigManager)
+		public void createInitialProfilFromSetup(teldavik.dns.Config.DnsConfigManager dnsConfigManager)
 		{
 			this._profileManager.createInitialProfilFromSetup (dnsConfigManager, this._adminPassword, this._age, this._autostart, this._startIntoChildProfile, this._questionIndex, this._ownQuestion, this._answer, "");
 		}
@@ -179,16 +179,16 @@ namespace SydaDor.DataModel
 		{
 			get 
 			{ 
-				// Positions are None 0, age_6 1, age_12 2, age_16 3, so the default age_12 shows
-				// as 2.
+				// Positions are FromYear0 0, FromYear6 1, FromYear12 2, FromYear16 3, so the default
+				// FromYear12 shows as 2.
 				switch (this._age) {
-				case Profile.AgeDefinition.None:
+				case Profile.AgeDefinition.FromYear0:
 					return 0;
-				case Profile.AgeDefinition.age_6:
+				case Profile.AgeDefinition.FromYear6:
 					return 1;
-				case Profile.AgeDefinition.age_12:
+				case Profile.AgeDefinition.FromYear12:
 					return 2;
-				case Profile.AgeDefinition.age_16:
+				case Profile.AgeDefinition.FromYear16:
 					return 3;
 				}
 				return 1;
@@ -196,22 +196,22 @@ namespace SydaDor.DataModel
 			set 
 			{
 				this.WillChangeValue ("AgeIndex");
-				// An index outside 0 to 3 falls back to age_6.
+				// An index outside 0 to 3 falls back to FromYear6.
 				switch (value) {
 				case 0:
-					this._age = Profile.AgeDefinition.None;
+					this._age = Profile.AgeDefinition.FromYear0;
 					break;
 				case 1:
-					this._age = Profile.AgeDefinition.age_6;
+					this._age = Profile.AgeDefinition.FromYear6;
 					break;
 				case 2:
-					this._age = Profile.AgeDefinition.age_12;
+					this._age = Profile.AgeDefinition.FromYear12;
 					break;
 				case 3:
-					this._age = Profile.AgeDefinition.age_16;
+					this._age = Profile.AgeDefinition.FromYear16;
 					break;
 				default:
-					this._age = Profile.AgeDefinition.age_6;
+					this._age = Profile.AgeDefinition.FromYear6;
 					break;
 				}
 				this.DidChangeValue ("AgeIndex");

@@ -9,7 +9,6 @@ using teldavik.dns.Profile;
 using SydaDor.DataModel;
 using SydaDor.Profiles;
 using teldavik.dns.Utils;
-using teldavik.dns.Login;
 
 namespace SydaDor.Views.PasswordRecover
 {

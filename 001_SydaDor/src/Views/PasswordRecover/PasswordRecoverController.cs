@@ -12,7 +12,6 @@ using teldavik.dns.Profile;
 using SydaDor.DataModel;
 using SydaDor.Profiles;
 using teldavik.dns.Utils;
-using teldavik.dns.Login;
 using CoreGraphics;
 using CoreAnimation;
 

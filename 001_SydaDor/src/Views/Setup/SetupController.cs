@@ -14,17 +14,13 @@ using Foundation;
 using Security;
 
 
-using teldavik.dns.Codes;
 
 using teldavik.dns.Profile;
 
-using teldavik.dns.DataStorage.Provider;
-using teldavik.dns.DataStorage;
 
 using SydaDor.DataModel;
 
 using teldavik.dns.Config;
-using teldavik.dns.Systems;
 using teldavik.dns.Utils;
 
 namespace SydaDor.Views.Setup
