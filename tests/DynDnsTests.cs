@@ -118,9 +118,10 @@ namespace SydaDor.Tests
             setup("disabled.example", "secret", false);
             int mark = _server.Lines.Count;
             _client.RetrieveExternalIp(true, true);
-            updates(); // the server prints this request; nothing may come before it
-            for (int i = 0; i < 50 && _server.Lines.Count == mark; i++) Thread.Sleep(100);
-            lock (_server.Lines) Assert.Contains("/teldavik-dns/updates", _server.Lines.Skip(mark).Single());
+            updates(); // the server prints this request after any the client sent
+            Func<string[]> since = () => { lock (_server.Lines) return _server.Lines.Skip(mark).ToArray(); };
+            for (int i = 0; i < 50 && !since().Any(l => l.Contains("/teldavik-dns/updates")); i++) Thread.Sleep(100);
+            Assert.DoesNotContain(since(), l => l.Contains("disabled.example") || l.Contains("/teldavik-dns/ip"));
         }
 
         [Fact]

@@ -164,11 +164,13 @@ namespace CoreFoundation
             }
         }
 
+        /// <summary>Switches a radio button on and the others of its group (same superview and
+        /// action) off, passing their new state to their bindings.</summary>
         static void SetRadio(NSButton b)
         {
             if (b.Superview != null)
                 foreach (var o in b.Superview.Subviews.OfType<NSButton>())
-                    if (o != b && o.Kind == "radio" && o.ActionSelector == b.ActionSelector) o.State = NSCellStateValue.Off;
+                    if (o != b && o.Kind == "radio" && o.ActionSelector == b.ActionSelector) { o.State = NSCellStateValue.Off; Binding.Push(o); }
             b.State = NSCellStateValue.On;
         }
 
