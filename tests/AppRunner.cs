@@ -13,6 +13,8 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using teldavik.dns.Config;
+using teldavik.dns.Profile;
 
 namespace SydaDor.Tests
 {
@@ -37,6 +39,37 @@ namespace SydaDor.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target);
             }
+        }
+
+        /// <summary>A runner on a stored configuration: Wi-Fi's servers 10.1.1.1 saved as the
+        /// default, admin password "secret", the child Mia (6, no password) as start profile, the
+        /// question and answer given, what edit adds, a support token, and the background service
+        /// running.</summary>
+        public static AppRunner Stored(bool startAsChild, int questionIndex, string question, string answer,
+            Action<TestProfileManager> edit = null)
+        {
+            var r = new AppRunner();
+            try
+            {
+                r.Sh("networksetup", "-setdnsservers Wi-Fi 10.1.1.1");
+                TestProfileManager pm = TestEnvironment.Manager(true);
+                pm.createInitialProfilFromSetup(DnsConfigManagerMacOSX.getInstance(DnsConfigManager.RunMode.Daemon),
+                    "secret", Profile.AgeDefinition.FromYear6, false, startAsChild, questionIndex, question, answer);
+                pm.ProfilesList[0].login = "Mia";
+                pm.StartAsChildIndex = 0;
+                edit?.Invoke(pm);
+                pm.save_serialized();
+                pm = TestEnvironment.Manager(false); // loading it gives the configuration its support token
+                Directory.CreateDirectory(Path.GetDirectoryName(r.ConfigFile));
+                pm.save_serialized(r.ConfigFile);
+                r.StartService();
+            }
+            catch
+            {
+                r.Dispose();
+                throw;
+            }
+            return r;
         }
 
         /// <summary>The config.dat the app reads.</summary>

@@ -4,41 +4,13 @@
  * start, logging in as the only child without a dialog, quitting, answering an outside DNS
  * change, and the service alone.
  */
-using System.IO;
 using System.Linq;
-using teldavik.dns.Config;
-using teldavik.dns.Profile;
 using Xunit;
 
 namespace SydaDor.Tests
 {
     public class AppStartTests
     {
-        /// <summary>A runner with one child (Mia, age 6) stored, the machine's Wi-Fi servers
-        /// 10.1.1.1 saved as the default, and the background service running.</summary>
-        private static AppRunner app(bool startAsChild)
-        {
-            var r = new AppRunner();
-            try
-            {
-                r.Sh("networksetup", "-setdnsservers Wi-Fi 10.1.1.1");
-                TestProfileManager pm = TestEnvironment.Manager(true);
-                pm.createInitialProfilFromSetup(DnsConfigManagerMacOSX.getInstance(DnsConfigManager.RunMode.Daemon),
-                    "secret", Profile.AgeDefinition.FromYear6, false, startAsChild, 1, "", "a");
-                pm.ProfilesList[0].login = "Mia";
-                pm.StartAsChildIndex = 0;
-                Directory.CreateDirectory(Path.GetDirectoryName(r.ConfigFile));
-                pm.save_serialized(r.ConfigFile);
-                r.StartService();
-            }
-            catch
-            {
-                r.Dispose();
-                throw;
-            }
-            return r;
-        }
-
         /// <summary>The line `show menu` printed for an item.</summary>
         private static string item(AppRunner r, string name)
         {
@@ -48,7 +20,7 @@ namespace SydaDor.Tests
         [Fact]
         public void ChildStartFiltersAndLocksTheMenu()
         {
-            using (AppRunner r = app(true))
+            using (AppRunner r = AppRunner.Stored(true, 1, "", "a"))
             {
                 r.Start("", "show menu\n");
                 Assert.True(r.WaitFor("quitItem"), r.Output);
@@ -64,7 +36,7 @@ namespace SydaDor.Tests
         [Fact]
         public void ParentStartRestoresTheDefaultServers()
         {
-            using (AppRunner r = app(false))
+            using (AppRunner r = AppRunner.Stored(false, 1, "", "a"))
             {
                 r.Sh("networksetup", "-setdnsservers Wi-Fi 192.0.2.11");
                 r.Start("", "show menu\n");
@@ -79,7 +51,7 @@ namespace SydaDor.Tests
         [Fact]
         public void ChildLoginWithOneProfileNeedsNoDialog()
         {
-            using (AppRunner r = app(false))
+            using (AppRunner r = AppRunner.Stored(false, 1, "", "a"))
             {
                 r.Start("", "menu logChildItem\nshow menu\n");
                 Assert.True(r.WaitFor("Angemeldet als Mia"), r.Output);
@@ -92,14 +64,14 @@ namespace SydaDor.Tests
         [Fact]
         public void QuitIsRefusedForAChildAndAllowedForTheParent()
         {
-            using (AppRunner child = app(true))
+            using (AppRunner child = AppRunner.Stored(true, 1, "", "a"))
             {
                 var p = child.Start("", "menu quitItem\nshow menu\n");
                 Assert.True(child.WaitFor("quitItem"), child.Output);
                 Assert.False(p.WaitForExit(1000));
                 Assert.DoesNotContain("terminate", child.Output);
             }
-            using (AppRunner parent = app(false))
+            using (AppRunner parent = AppRunner.Stored(false, 1, "", "a"))
             {
                 var p = parent.Start("", "menu quitItem\n");
                 Assert.True(parent.WaitFor("terminate"), parent.Output);
@@ -111,7 +83,7 @@ namespace SydaDor.Tests
         [Fact]
         public void OutsideDnsChangeIsUndoneForAChild()
         {
-            using (AppRunner r = app(true))
+            using (AppRunner r = AppRunner.Stored(true, 1, "", "a"))
             {
                 r.Start("");
                 Assert.True(AppRunner.Poll(() => r.WiFi.Contains("192.0.2.11")), r.WiFi);

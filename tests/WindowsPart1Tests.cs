@@ -6,7 +6,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using teldavik.dns.Config;
 using teldavik.dns.Profile;
 using Xunit;
 
@@ -29,38 +28,11 @@ namespace SydaDor.Tests
             return pm;
         }
 
-        /// <summary>The support token of the stored configuration.</summary>
-        private static string s_token;
-
         /// <summary>A runner; stored: the children Mia (6, no password, start profile) and Ben (12,
-        /// "pw"), admin password "secret", own question "Hund?" with answer "Bello", Wi-Fi's
-        /// servers 10.1.1.1 saved as the default, and the background service running.</summary>
-        private static AppRunner app(bool stored)
+        /// "pw"), own question "Hund?" with answer "Bello", and what AppRunner.Stored adds.</summary>
+        private static AppRunner app()
         {
-            var r = new AppRunner();
-            if (!stored) return r;
-            try
-            {
-                r.Sh("networksetup", "-setdnsservers Wi-Fi 10.1.1.1");
-                TestProfileManager pm = TestEnvironment.Manager(true);
-                pm.createInitialProfilFromSetup(DnsConfigManagerMacOSX.getInstance(DnsConfigManager.RunMode.Daemon),
-                    "secret", Profile.AgeDefinition.FromYear6, false, true, 0, "Hund?", "Bello");
-                pm.ProfilesList[0].login = "Mia";
-                pm.addProfile("Ben", "pw", Profile.AgeDefinition.FromYear12);
-                pm.StartAsChildIndex = 0;
-                pm.save_serialized();
-                pm = TestEnvironment.Manager(false); // gives the configuration its support token
-                s_token = pm.securityToken;
-                Directory.CreateDirectory(Path.GetDirectoryName(r.ConfigFile));
-                pm.save_serialized(r.ConfigFile);
-                r.StartService();
-            }
-            catch
-            {
-                r.Dispose();
-                throw;
-            }
-            return r;
+            return AppRunner.Stored(true, 0, "Hund?", "Bello", pm => pm.addProfile("Ben", "pw", Profile.AgeDefinition.FromYear12));
         }
 
         [Theory]
@@ -68,7 +40,7 @@ namespace SydaDor.Tests
         [InlineData(2)]
         public void SetupChecksTheInputAndCreatesTheFirstChild(int restartOrCancel)
         {
-            using (AppRunner r = app(false))
+            using (AppRunner r = new AppRunner())
             {
                 var p = r.Start("", "click doneBtn\n1\ncheck btnLicenceAggreed on\nclick doneBtn\n1\n" +
                     "check btnDatapolicyAggreed on\ntype adminPassword ab\ntype adminPasswordConfirm ab\nclick doneBtn\n1\n" +
@@ -104,7 +76,7 @@ namespace SydaDor.Tests
         [Fact]
         public void SetupCancelQuits()
         {
-            using (AppRunner r = app(false))
+            using (AppRunner r = new AppRunner())
             {
                 var p = r.Start("", "click cancel\n");
                 Assert.True(r.WaitFor("terminate"), r.Output);
@@ -116,7 +88,7 @@ namespace SydaDor.Tests
         [Fact]
         public void ChildLoginShakesOnAWrongPassword()
         {
-            using (AppRunner r = app(true))
+            using (AppRunner r = app())
             {
                 r.Start("", "menu logChildItem\nshow\nselect loginCombobox 1\ntype passwordText falsch\nclick ok\nshow\n" +
                     "type passwordText pw\nclick ok\n");
@@ -130,7 +102,7 @@ namespace SydaDor.Tests
         [Fact]
         public void ParentLoginRestoresTheDefaultServers()
         {
-            using (AppRunner r = app(true))
+            using (AppRunner r = app())
             {
                 var p = r.Start("");
                 Assert.True(AppRunner.Poll(() => r.WiFi.Contains("192.0.2.11")), r.WiFi);
@@ -150,15 +122,16 @@ namespace SydaDor.Tests
         [InlineData(true)]
         public void ForgottenPasswordIsReplaced(bool useSupportCode)
         {
-            using (AppRunner r = app(true))
+            using (AppRunner r = app())
             {
+                string token = load(r.ConfigFile).securityToken;
                 var p = r.Start("", "menu logAdminItem\nclick forgotPassword\nshow\ntype answer Hasso\ntype password neu\nclick done\n");
                 Assert.True(r.WaitFor("animate: PasswordRecover"), r.Output);
                 Assert.Contains("  securityQuestion = Hund?\n", r.Output);
-                Assert.Contains("Support Token : " + s_token, r.Output);
+                Assert.Contains("Support Token : " + token, r.Output);
                 Assert.True(load(r.ConfigFile).parentLogin("secret"));
 
-                string answer = useSupportCode ? load(r.ConfigFile).ComputeTotp(s_token) : "Bello";
+                string answer = useSupportCode ? load(r.ConfigFile).ComputeTotp(token) : "Bello";
                 p.StandardInput.Write("type answer " + answer + "\ntype password neu\nclick done\nmenu logAdminItem\ntype passwordText neu\nclick ok\n");
                 p.StandardInput.Flush();
                 Assert.True(r.WaitFor("notification: SydaDor | " + res("logged_in_as_parent")), r.Output);
@@ -174,7 +147,7 @@ namespace SydaDor.Tests
         [InlineData("PasswordRecover", "menu logAdminItem\nclick forgotPassword\n")]
         public void EasyLanguageShowsTheWindowsText(string window, string script)
         {
-            using (AppRunner r = app(window != "Setup"))
+            using (AppRunner r = window == "Setup" ? new AppRunner() : app())
             {
                 r.Start("", script + "click easyLanguage\nshow\n");
                 Assert.True(r.WaitFor("  text = " + res("tooltip." + window) + "\n"), r.Output);

@@ -10,7 +10,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using teldavik.dns;
-using teldavik.dns.Config;
 using teldavik.dns.Profile;
 using Xunit;
 
@@ -21,30 +20,11 @@ namespace SydaDor.Tests
         private const string Agent = "Library/LaunchAgents/de.teldavik.SydaDor.plist";
         private Process _last;
 
-        /// <summary>A runner whose stored configuration starts as parent (password "secret")
-        /// with the children Mia (6) and the others given (12), Wi-Fi's default 10.1.1.1, and
-        /// the background service running.</summary>
+        /// <summary>A runner whose stored configuration starts as parent, with the children
+        /// Mia (6) and the others given (12), and what AppRunner.Stored adds.</summary>
         private static AppRunner app(params string[] children)
         {
-            var r = new AppRunner();
-            try
-            {
-                r.Sh("networksetup", "-setdnsservers Wi-Fi 10.1.1.1");
-                TestProfileManager pm = TestEnvironment.Manager(true);
-                pm.createInitialProfilFromSetup(DnsConfigManagerMacOSX.getInstance(DnsConfigManager.RunMode.Daemon),
-                    "secret", Profile.AgeDefinition.FromYear6, false, false, 1, "", "a");
-                pm.ProfilesList[0].login = "Mia";
-                foreach (string child in children) pm.addProfile(child, "", Profile.AgeDefinition.FromYear12);
-                Directory.CreateDirectory(Path.GetDirectoryName(r.ConfigFile));
-                pm.save_serialized(r.ConfigFile);
-                r.StartService();
-            }
-            catch
-            {
-                r.Dispose();
-                throw;
-            }
-            return r;
+            return AppRunner.Stored(false, 1, "", "a", pm => { foreach (string child in children) pm.addProfile(child, "", Profile.AgeDefinition.FromYear12); });
         }
 
         /// <summary>Ends the app process run started last, runs the script in a new one and waits
