@@ -81,18 +81,32 @@ namespace SydaDor.Tests
         [Fact]
         public void Settings_AutostartWritesAndRemovesTheLoginItem()
         {
-            using (AppRunner r = app())
+            // Starts from what Setup leaves, the login item for all users, and puts back what was there.
+            string all = "/" + Agent, before = File.Exists(all) ? File.ReadAllText(all) : null;
+            bool hadFolder = Directory.Exists(Path.GetDirectoryName(all));
+            try
             {
-                // A login item for all users left behind elsewhere would keep the checkbox on.
-                try { File.Delete("/" + Agent); } catch (Exception) { }
-                var p = r.Start("", "menu Einstellungen\ncheck btnAutostart on\nshow\n");
-                Assert.True(r.WaitFor("btnAutostart = on"), r.Output);
-                Assert.Contains("/usr/bin/open", File.ReadAllText(Path.Combine(r.Home, Agent)));
-                p.StandardInput.Write("check btnAutostart off\nOK\nclick doneBtn\n");
-                p.StandardInput.Flush();
-                Assert.True(r.WaitFor("Settings closed"), r.Output);
-                Assert.Contains("alert: SydaDor | Ohne Autostart", r.Output);
-                Assert.False(File.Exists(Path.Combine(r.Home, Agent)));
+                using (AppRunner r = app())
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(all));
+                    File.WriteAllText(all, "");
+                    var p = r.Start("", "menu Einstellungen\ncheck btnAutostart off\nOK\nshow\ncheck btnAutostart on\nshow\n");
+                    Assert.True(r.WaitFor("btnAutostart = on"), r.Output);
+                    Assert.Equal(new[] { "off", "on" }, shown(r.Output, "btnAutostart"));
+                    Assert.False(File.Exists(all));
+                    Assert.Contains("/usr/bin/open", File.ReadAllText(Path.Combine(r.Home, Agent)));
+                    p.StandardInput.Write("check btnAutostart off\nOK\nclick doneBtn\n");
+                    p.StandardInput.Flush();
+                    Assert.True(r.WaitFor("Settings closed"), r.Output);
+                    Assert.Equal(2, r.Output.Split('\n').Count(l => l.StartsWith("alert: SydaDor | Ohne Autostart")));
+                    Assert.False(File.Exists(Path.Combine(r.Home, Agent)));
+                }
+            }
+            finally
+            {
+                if (before != null) File.WriteAllText(all, before);
+                else if (hadFolder) File.Delete(all);
+                else Directory.Delete(Path.GetDirectoryName(all), true);
             }
         }
 
