@@ -1,8 +1,9 @@
 /*
  * Stand-in for Xamarin.Mac: AppKit's windows, window controllers, views and controls as plain
  * objects with the members SydaDor calls (settings that only change the look are plain fields).
- * Showing or closing a window prints "window: <class> shown|closed"; nothing is drawn. A window
- * controller made with a nib name loads <name>.xib the first time its Window is used.
+ * Showing a window (or bringing a visible one to the front) or closing it prints
+ * "window: <class> shown|closed"; nothing is drawn. A window controller made with a nib name
+ * loads <name>.xib the first time its Window is used.
  */
 using System;
 using System.Collections.Generic;
@@ -314,17 +315,17 @@ namespace AppKit
                 Terminal.Print("animate: " + Runtime.RegisteredName(w.GetType()));
             var f = w.Frame; f.Location = origin; w.Frame = f;
         }
-        /// <summary>Shows the window and makes it key.</summary>
+        /// <summary>Shows the window (a visible one comes to the front) and makes it key.</summary>
         public void MakeKeyAndOrderFront(NSObject sender) { Show(); }
-        /// <summary>Shows the window.</summary>
+        /// <summary>Shows the window; a visible one comes to the front.</summary>
         public void OrderFront(NSObject sender) { Show(); }
-        /// <summary>Shows the window.</summary>
+        /// <summary>Shows the window; a visible one comes to the front.</summary>
         public void OrderFrontRegardless() { Show(); }
         /// <summary>Gives focus to a responder.</summary>
         public bool MakeFirstResponder(NSResponder responder) { return true; }
         /// <summary>Closes the window.</summary>
         public void Close() { if (IsVisible) { IsVisible = false; Terminal.WindowClosed(this); } }
-        void Show() { if (!IsVisible) { IsVisible = true; Terminal.WindowShown(this); } }
+        void Show() { IsVisible = true; Terminal.WindowShown(this); }
     }
 
     /// <summary>Window controller; with a nib name it loads the xib when Window is first used.</summary>

@@ -68,7 +68,11 @@ namespace CoreFoundation
 
         internal static void WindowShown(NSWindow w)
         {
-            lock (Lock) { _windows.Remove(w); _windows.Add(w); Print("window: " + Runtime.RegisteredName(w.GetType()) + " shown"); }
+            lock (Lock)
+            {
+                if (_windows.LastOrDefault() == w) return; // already in front
+                _windows.Remove(w); _windows.Add(w); Print("window: " + Runtime.RegisteredName(w.GetType()) + " shown");
+            }
         }
 
         internal static void WindowClosed(NSWindow w)
