@@ -159,7 +159,7 @@ namespace SydaDor.Tests
         {
             using (AppRunner r = app())
             {
-                Assert.Contains("name = SydaDor", run(r, "menu Über SydaDor\nshow\n", "window: About shown"));
+                Assert.Contains("window: About shown", run(r, "menu Über SydaDor\nshow\n", "name = SydaDor"));
             }
         }
 
