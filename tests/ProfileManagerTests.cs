@@ -54,6 +54,20 @@ namespace SydaDor.Tests
             Assert.Equal(new[] { "10.1.1.1" }, loaded.BackupConfiguration.config["Wi-Fi"]);
         }
 
+        /// <summary>A login of umlauts spans several of config.dat's read chunks: with one of the
+        /// two starts a two-byte character is split between two reads.</summary>
+        [Theory]
+        [InlineData("")]
+        [InlineData("J")]
+        public void StoreKeepsCharactersSplitBetweenReads(string start)
+        {
+            TestProfileManager pm = setup();
+            string login = start + new string('ü', 600);
+            pm.addProfile(login, "", Profile.AgeDefinition.FromYear6);
+            pm.save_serialized();
+            Assert.Equal(new[] { "Kind", login }, TestEnvironment.Manager(false).ProfilesSelectList);
+        }
+
         [Fact]
         public void ChangedDataIsRefused()
         {

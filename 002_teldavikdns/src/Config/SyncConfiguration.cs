@@ -21,15 +21,22 @@ namespace teldavik.dns.Config
         public Boolean testForNewConfiguration()
         {
             String baseurl = "http://localhost/teldavik-dns/dnsconfig.current.json";
-            String targetfilename = "/tmp/dnsconfig.1.json";
+            // a new file of this user's own, which no other user can have made or linked before
+            String targetfilename = Path.GetTempFileName();
 
-            var client = new WebClient();
+            try
+            {
+                using (var client = new WebClient())
+                {
+                    client.DownloadFile(baseurl, targetfilename);
+                }
 
-
-
-            client.DownloadFile(baseurl, targetfilename);
-
-            Console.WriteLine(System.Json.JsonValue.Parse(File.ReadAllText(targetfilename)).ToString());
+                Console.WriteLine(System.Json.JsonValue.Parse(File.ReadAllText(targetfilename)).ToString());
+            }
+            finally
+            {
+                File.Delete(targetfilename);
+            }
 
             return false;
         }

@@ -155,7 +155,7 @@ namespace teldavik.dns.Profile
             builder.Replace("8", "H");
             builder.Replace("9", "I");
             builder.Replace("0", "J");
-            return "TELDAVIK" + token + "FLSEL";
+            return "TELDAVIK" + builder.ToString() + "FLSEL";
         }
 
         protected const int hoursValid = 7200;
@@ -341,11 +341,14 @@ namespace teldavik.dns.Profile
                 {
                     byte[] buf = new byte[1024]; // change me if you want 
                     var encoding = new UTF8Encoding(true);
+                    // the decoder keeps a character that a read splits until the next read
+                    var decoder = encoding.GetDecoder();
+                    char[] chars = new char[encoding.GetMaxCharCount(buf.Length)];
                     BinaryReader Reader = Crypto.getStreamReader(fs);
                     int readLength = 0;
                     while ((readLength = Reader.Read(buf, 0, buf.Length)) > 0)
                     {
-                        configcontent.Append(encoding.GetString(buf, 0, readLength));
+                        configcontent.Append(chars, 0, decoder.GetChars(buf, 0, readLength, chars, 0));
                     }
                     Reader.Close();
                     fs.Close();
