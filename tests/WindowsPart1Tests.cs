@@ -149,9 +149,10 @@ namespace SydaDor.Tests
         {
             using (AppRunner r = window == "Setup" ? new AppRunner() : app())
             {
-                r.Start("", script + "click easyLanguage\nshow\n");
+                r.Start("", script + "click easyLanguage\nshow\nclick ok\n");
                 Assert.True(r.WaitFor("  text = " + res("tooltip." + window) + "\n"), r.Output);
-                Assert.Contains("window: " + window + " shown\nwindow: About shown", r.Output);
+                Assert.True(r.WaitFor("window: EasyLanguage closed"), r.Output);
+                Assert.Contains("window: " + window + " shown\nwindow: EasyLanguage shown", r.Output);
             }
         }
     }

@@ -87,13 +87,19 @@ namespace SydaDor
 		}
 
         /// <summary>
+        /// Kept for the next text, since speaking goes on after StartSpeakingString returns.
+        /// </summary>
+        protected NSSpeechSynthesizer _synthesizer = null;
+
+        /// <summary>
         /// Speaks only while VoiceOver is on; otherwise the text is dropped.
         /// </summary>
         public void SpeakText(string text) {
 			if (IsVoiceOverActive) {
-				using (NSSpeechSynthesizer synthesizer = new NSSpeechSynthesizer()) {
-					synthesizer.StartSpeakingString(text);
+				if (_synthesizer == null) {
+					_synthesizer = new NSSpeechSynthesizer();
 				}
+				_synthesizer.StartSpeakingString(text);
 			}
 		}
         public AppController()
@@ -253,6 +259,10 @@ namespace SydaDor
             }
         }
         /// <summary>
+        /// Set once ShowTooltip has attached its handlers to the shared notification center.
+        /// </summary>
+        protected bool _notificationHandlersAttached = false;
+        /// <summary>
         /// Puts the message into the profile menu item and posts it as a user notification. If
         /// building or scheduling the notification throws, a modal alert shows the same heading and
         /// text instead.
@@ -271,12 +281,16 @@ namespace SydaDor
                 deliverTime.SoundName = (string) NSUserNotification.NSUserNotificationDefaultSoundName;
 
                 NSUserNotificationCenter notificationCenter = NSUserNotificationCenter.DefaultUserNotificationCenter;
-                notificationCenter.DidDeliverNotification += (s, e) => {
-                    // Called when the notification is seen by the user
-                };
-                notificationCenter.DidActivateNotification += (s, e) => {
-                    // Called when the user clicked/chose the notification
-                };
+                // The shared center keeps its handlers, so they are attached on the first call only.
+                if (!_notificationHandlersAttached) {
+                    notificationCenter.DidDeliverNotification += (s, e) => {
+                        // Called when the notification is seen by the user
+                    };
+                    notificationCenter.DidActivateNotification += (s, e) => {
+                        // Called when the user clicked/chose the notification
+                    };
+                    _notificationHandlersAttached = true;
+                }
                 // Returning true makes the center present the notification even while this app is
                 // frontmost.
                 notificationCenter.ShouldPresentNotification = (NSUserNotificationCenter c, NSUserNotification n) => {
@@ -512,13 +526,16 @@ namespace SydaDor
                     }
                 }
                 
-                // The app terminates only after the move succeeds. If Move throws, the exception
-                // is swallowed and the app keeps running.
+                // The app terminates only after the move succeeds. If Move throws, an alert shows
+                // why and the app keeps running.
                 try {
                     System.IO.Directory.Move(sourceUrl, targetPath);
                     NSApplication.SharedApplication.Terminate(this);
-                } catch (Exception) {
-                    //NOP
+                } catch (Exception ex) {
+                    NSAlert box = new NSAlert();
+                    box.MessageText = AppResources.teldavik_dns;
+                    box.InformativeText = ex.Message;
+                    box.RunModal();
                 }
             }
             else

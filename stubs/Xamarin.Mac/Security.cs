@@ -8,7 +8,7 @@ namespace Security
 {
     /// <summary>Authorization options.</summary>
     [Flags]
-    public enum AuthorizationFlags { Defaults = 0, InteractionAllowed = 1, ExtendRights = 2 }
+    public enum AuthorizationFlags { Defaults = 0, InteractionAllowed = 1, ExtendRights = 2, PreAuthorize = 16 }
 
     /// <summary>An authorization (inert).</summary>
     public class Authorization : IDisposable

@@ -115,13 +115,13 @@ namespace SydaDor.DataModel
 			}
 			set {
 				this.WillChangeValue ("Autostart");
-				// Registration is for the current user only; the manager's flag is updated and
-				// DidChangeValue sent only when StartAtLogin returns true.
+				// Registration is for the current user only; the manager's flag is updated only
+				// when StartAtLogin returns true.
 				if (MacOSSpecific.StartAtLogin (NSBundle.MainBundle, value, MacOSSpecific.TContextMode.cmCurrentUser))
 				{
 					this._profileManager.Autostart = value;
-					this.DidChangeValue ("Autostart");
 				}
+				this.DidChangeValue ("Autostart");
 			}
 		}
 

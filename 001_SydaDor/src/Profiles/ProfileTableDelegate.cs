@@ -82,7 +82,7 @@ namespace SydaDor.Profiles
 			nint i = 0;
 			// Scans the whole list, ignoring startRow and endRow, and returns the first login that
 			// contains the search text, case-sensitively. With logins anna and ben, "en" gives 1;
-			// when nothing matches, the result is row 0.
+			// when nothing matches, the result is -1 (no row).
 			foreach (var profil in this.DataSource.Profiles)
 			{
 				if (profil.login.Contains(searchString))
@@ -92,7 +92,7 @@ namespace SydaDor.Profiles
 				i++;
 			}
 
-			return 0;
+			return -1;
 		}
 
 		public override bool ShouldReorder (NSTableView tableView, nint columnIndex, nint newColumnIndex)

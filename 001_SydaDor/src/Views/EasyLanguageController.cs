@@ -41,12 +41,12 @@ namespace SydaDor.Views
 
 		}
 		/// <summary>
-		/// The base window is cast to About, so the window in the nib must be of that type.
+		/// The base window is cast to EasyLanguage, the window class of the nib.
 		/// </summary>
-		public new About Window
+		public new EasyLanguage Window
 		{
 			get {
-				return (About)base.Window;
+				return (EasyLanguage)base.Window;
 			}
 		}
 

@@ -170,12 +170,13 @@ namespace SydaDor.Views.Setup
 
             showMessage.BeginSheetForResponse (Window, result => {
                 if (result == 1001) {
-                    var flags = AuthorizationFlags.Defaults;
+                    var flags = AuthorizationFlags.ExtendRights | AuthorizationFlags.InteractionAllowed | AuthorizationFlags.PreAuthorize;
                     using (var authorization = Authorization.Create (flags)) {
-                        // Runs chflags with the schg (system immutable) flag on the bundle path,
-                        // under an authorization created with default flags. The bundle was read
-                        // before the sheet was shown, so the callback uses that captured value.
-                        authorization.ExecuteWithPrivileges ("chflags", flags, new string[] { "schg", bundle.BundlePath });
+                        // Runs /usr/bin/chflags (the call takes the tool's full path) with the schg
+                        // (system immutable) flag on the bundle path, under an authorization that
+                        // may ask the user for the rights. The bundle was read before the sheet
+                        // was shown, so the callback uses that captured value.
+                        authorization.ExecuteWithPrivileges ("/usr/bin/chflags", AuthorizationFlags.Defaults, new string[] { "schg", bundle.BundlePath });
                     }
                 }
 
