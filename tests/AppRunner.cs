@@ -1,5 +1,5 @@
 /*
- * Runs the built app for the app tests: a copy of 001_SydaDor/bin/<cfg>/net48 in a temporary
+ * Runs the built app for the app tests: a copy of SydaDor/bin/<cfg>/net48 in a temporary
  * folder (the bundle; uninstall moves it), a temporary HOME, stubs/bin first on the PATH. It
  * starts the background service (-s) and the menu app with a command script on standard input,
  * collects what they print and, when disposed, kills every process it started and any copy
@@ -30,7 +30,7 @@ namespace SydaDor.Tests
         {
             TestEnvironment.Init();
             string cfg = Path.GetFileName(Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')));
-            string built = Path.Combine(TestEnvironment.Root, "001_SydaDor", "bin", cfg, "net48");
+            string built = Path.Combine(TestEnvironment.Root, "SydaDor", "bin", cfg, "net48");
             Home = Path.Combine(Path.GetTempPath(), "sydador-app-" + Guid.NewGuid().ToString("N"));
             Bundle = Path.Combine(Home, "SydaDor.app");
             foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))

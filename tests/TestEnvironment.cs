@@ -23,7 +23,7 @@ namespace SydaDor.Tests
         private static string findRoot()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "002_teldavikdns")))
+            while (!Directory.Exists(Path.Combine(dir, "teldavik.dns")))
             {
                 dir = Path.GetDirectoryName(dir.TrimEnd('/'));
             }
@@ -31,7 +31,7 @@ namespace SydaDor.Tests
         }
 
         /// <summary>The bundle resource folder holding dnsconfig.json, ending in a separator.</summary>
-        public static string Resources => Path.Combine(Root, "001_SydaDor", "Resources") + "/";
+        public static string Resources => Path.Combine(Root, "SydaDor", "Resources") + "/";
 
         /// <summary>Points HOME and XDG_CONFIG_HOME at a temporary folder once; returns it.</summary>
         public static string Init()

@@ -16,7 +16,7 @@ namespace SydaDor.Tests
         /// <summary>A German text of AppResources.resx, as it is stored (line breaks as \n).</summary>
         private static string res(string key)
         {
-            return XDocument.Load(Path.Combine(TestEnvironment.Root, "001_SydaDor", "src", "AppResources.resx")).Root
+            return XDocument.Load(Path.Combine(TestEnvironment.Root, "SydaDor", "src", "AppResources.resx")).Root
                 .Elements("data").First(d => (string)d.Attribute("name") == key).Element("value").Value;
         }
 
