@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SydaDor.Tests
 {
-    public class WindowsPart1Tests
+    public class SetupAndLoginWindowsTests
     {
         /// <summary>A German text of AppResources.resx, as it is stored (line breaks as \n).</summary>
         private static string res(string key)

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace SydaDor.Tests
 {
-    public class WindowsPart2Tests : IClassFixture<TeldavikServerFixture>
+    public class SettingsAndMenuWindowsTests : IClassFixture<TeldavikServerFixture>
     {
         private const string Agent = "Library/LaunchAgents/de.teldavik.SydaDor.plist";
         private Process _last;
