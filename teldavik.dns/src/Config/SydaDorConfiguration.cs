@@ -150,12 +150,12 @@ namespace teldavik.dns.Config
 
             // A missing "data", "dns" or address key throws. ToString on a JSON string keeps its
             // quotes, hence the Trim('"').
-            foreach (System.Json.JsonObject JI in (System.Json.JsonArray)System.Json.JsonValue.Parse(content)["data"])
+            foreach (System.Json.JsonObject entry in (System.Json.JsonArray)System.Json.JsonValue.Parse(content)["data"])
             {
-                var ageVal = ((string)(JI["age"]));
+                var ageVal = ((string)(entry["age"]));
 
-                System.Json.JsonObject dnsElement = ((System.Json.JsonObject)JI["dns"]);
-                this.AddDnsConfig(JI["age"].ToString().Trim('"'), this._dnsConfigMode, dnsElement["pri4"].ToString().Trim('"'), dnsElement["sec4"].ToString().Trim('"'), dnsElement["pri6"].ToString().Trim('"'), dnsElement["sec6"].ToString().Trim('"'));
+                System.Json.JsonObject dnsElement = ((System.Json.JsonObject)entry["dns"]);
+                this.AddDnsConfig(entry["age"].ToString().Trim('"'), this._dnsConfigMode, dnsElement["pri4"].ToString().Trim('"'), dnsElement["sec4"].ToString().Trim('"'), dnsElement["pri6"].ToString().Trim('"'), dnsElement["sec6"].ToString().Trim('"'));
             }
 
             return content;

@@ -40,7 +40,7 @@ namespace teldavik.dns.Profile
         protected string _ipNetworkToDeactivate;
 
         protected bool _isAdminInstall;
-        protected string _uninstallPin;
+        protected string _uninstallHash;
 
         protected bool _silentMode;
 
@@ -109,11 +109,11 @@ namespace teldavik.dns.Profile
         {
             get
             {
-                return _uninstallPin;
+                return _uninstallHash;
             }
             set
             {
-                _uninstallPin = value;
+                _uninstallHash = value;
             }
         }
 
@@ -208,7 +208,7 @@ namespace teldavik.dns.Profile
         {
             _silentMode = false;
             _isAdminInstall = false;
-            _uninstallPin = "";
+            _uninstallHash = "";
 
             _domainToDeactivate = "";
             _ipNetworkToDeactivate = "";
@@ -385,7 +385,7 @@ namespace teldavik.dns.Profile
                     string version = outerRes["version"].ToString();
                     string digest = outerRes["digest"].ToString().Trim('"');
                     string computed = Crypto.computeSha256Hash(resjs.ToString(), "<HASH_SALT_PLACEHOLDER>");
-                    if (digest.ToString() != computed)
+                    if (digest != computed)
                     {
                         return false;
                     }
@@ -448,7 +448,7 @@ namespace teldavik.dns.Profile
                     } catch(System.Exception e) {
                         _useDynDns = false;
                         _dynDnsDomain = "";
-                        _dynDnsInterval = 120;
+                        _dynDnsInterval = DynDnsTeldavik.DefaultInterval;
                         _dynDnsLogin = "";
                         _dynDnsPassword = "";
                     }
@@ -468,21 +468,20 @@ namespace teldavik.dns.Profile
                             string adminInstalled = adminConfig["adminInstall"].ToString().Trim('"');
                             _isAdminInstall = (adminInstalled.ToLower() == "true");
 
-                            adminInstalled = adminConfig["uninstallHash"].ToString().Trim('"');
-                            _uninstallPin= adminInstalled;
+                            _uninstallHash = adminConfig["uninstallHash"].ToString().Trim('"');
                         } else {
                             _isAdminInstall = false;
-                            _uninstallPin = "";
+                            _uninstallHash = "";
                         }
                     } catch(System.Exception e) {
                         _isAdminInstall = false;
-                        _uninstallPin = "";
+                        _uninstallHash = "";
                     }
 
                     try {
                         if (adminConfig.ContainsKey("domainDeactivateMode")) {
-                            string sdda = adminConfig["domainDeactivateMode"].ToString().Trim('"');
-                            _hasDomainDeactivationFeature = (sdda.ToLower() == "true");
+                            string domainDeactivateMode = adminConfig["domainDeactivateMode"].ToString().Trim('"');
+                            _hasDomainDeactivationFeature = (domainDeactivateMode.ToLower() == "true");
 
                             _domainToDeactivate = adminConfig["domainToDeactivate"].ToString().Trim('"');
                             _ipNetworkToDeactivate = adminConfig["ipNetworkToDeactivate"].ToString().Trim('"');
@@ -651,7 +650,7 @@ namespace teldavik.dns.Profile
                 adminObj.Add("ipNetworkToDeactivate", _ipNetworkToDeactivate);
 
                 adminObj.Add("adminInstall", _isAdminInstall.ToString());
-                adminObj.Add("uninstallHash", _uninstallPin);
+                adminObj.Add("uninstallHash", _uninstallHash);
 
                 JsonObject resObj = new JsonObject();
                 resObj.Add("profiles", profileArray);
@@ -944,19 +943,19 @@ namespace teldavik.dns.Profile
                 }
                 else
                 {
-                    Profile refactor = null;
+                    Profile youngest = null;
                     foreach (Profile prof in _profiles)
                     {
-                        if (refactor == null)
+                        if (youngest == null)
                         {
-                            refactor = prof;
+                            youngest = prof;
                         }
-                        if (prof.age <= refactor.age)
+                        if (prof.age <= youngest.age)
                         {
-                            refactor = prof;
+                            youngest = prof;
                         }
                     }
-                    return refactor;
+                    return youngest;
                 }
 
             }
