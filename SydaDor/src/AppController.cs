@@ -81,8 +81,7 @@ namespace SydaDor
 
         public bool IsVoiceOverActive {
             get {
-                bool pppp = NSWorkspace.SharedWorkspace.VoiceOverEnabled;
-                return pppp;
+                return NSWorkspace.SharedWorkspace.VoiceOverEnabled;
             }
 		}
 
@@ -109,8 +108,7 @@ namespace SydaDor
             // The -s flag may appear at any position in the arguments; for example, "SydaDor -x
             // -s" gives an index of 2, which is 0 or more, so daemon mode is chosen.
             _isDaemon = Array.IndexOf(args, "-s") >= 0;
-            NSBundle mb = Foundation.NSBundle.MainBundle;
-            _defaultFolderToBundleRessources = mb.ResourcePath + Path.DirectorySeparatorChar.ToString();
+            _defaultFolderToBundleRessources = Foundation.NSBundle.MainBundle.ResourcePath + Path.DirectorySeparatorChar.ToString();
             // Registering here means getInstance returns this object even when the nib, rather
             // than getInstance, built it.
             _appController = this;
@@ -270,15 +268,15 @@ namespace SydaDor
         protected void ShowTooltip(String txtMessage)
         {
             currentProfileItem.Title = txtMessage;
-            NSUserNotification deliverTime = null;
+            NSUserNotification notification = null;
             String heading = AppResources.teldavik_dns;
             try
             {
-                deliverTime = new NSUserNotification();
-                deliverTime.Title = heading;
-                deliverTime.InformativeText = txtMessage;
-                deliverTime.DeliveryDate = (NSDate) DateTime.Now;
-                deliverTime.SoundName = (string) NSUserNotification.NSUserNotificationDefaultSoundName;
+                notification = new NSUserNotification();
+                notification.Title = heading;
+                notification.InformativeText = txtMessage;
+                notification.DeliveryDate = (NSDate) DateTime.Now;
+                notification.SoundName = (string) NSUserNotification.NSUserNotificationDefaultSoundName;
 
                 NSUserNotificationCenter notificationCenter = NSUserNotificationCenter.DefaultUserNotificationCenter;
                 // The shared center keeps its handlers, so they are attached on the first call only.
@@ -297,7 +295,7 @@ namespace SydaDor
                     return true; // Always show them
                 };
 
-                notificationCenter.ScheduleNotification(deliverTime);
+                notificationCenter.ScheduleNotification(notification);
             }
             catch
             {
@@ -491,10 +489,10 @@ namespace SydaDor
             alert.AddButton(AppResources.button_cancel);
             nint returnedResponse = alert.RunModal();
 
-            if (returnedResponse == (nint)1001) //cancel
+            if (returnedResponse == 1001) //cancel
             {
             }
-            else if (returnedResponse == (nint)1000) //ok
+            else if (returnedResponse == 1000) //ok
             {
                 // Stop Watcher on Dns changes
                 _dnsChangedWatcher.stop();
@@ -506,14 +504,13 @@ namespace SydaDor
                 MacOSSpecific.StartAtLogin(NSBundle.MainBundle, false, MacOSSpecific.TContextMode.CtxBundle);
 
                 // The trailing slash is trimmed so the move acts on the bundle folder itself.
-                var sourceUrl = NSBundle.MainBundle.BundlePath.TrimEnd('/');
+                var sourcePath = NSBundle.MainBundle.BundlePath.TrimEnd('/');
                 // First URL the file manager gives for the user's Trash folder.
                 string folder = NSFileManager.DefaultManager.GetUrls(NSSearchPathDirectory.TrashDirectory, NSSearchPathDomain.User)[0].Path;
                 string targetPath = folder + "/SydaDor.app";
                 
                 string suffix = "";
                 int sequenceNumber = 1;
-                targetPath = folder + "/SydaDor.app" + suffix;
                 // Looks for a free name in the Trash. If SydaDor.app and SydaDor.app.1 are both
                 // taken, the loop stops at SydaDor.app.2.
                 if (System.IO.Directory.Exists(targetPath))
@@ -529,7 +526,7 @@ namespace SydaDor
                 // The app terminates only after the move succeeds. If Move throws, an alert shows
                 // why and the app keeps running.
                 try {
-                    System.IO.Directory.Move(sourceUrl, targetPath);
+                    System.IO.Directory.Move(sourcePath, targetPath);
                     NSApplication.SharedApplication.Terminate(this);
                 } catch (Exception ex) {
                     NSAlert box = new NSAlert();

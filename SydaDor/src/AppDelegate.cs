@@ -40,7 +40,7 @@ namespace SydaDor
             // Cmd + key code 38 opens the main menu
             globalMonitor = NSEvent.AddGlobalMonitorForEventsMatchingMask(NSEventMask.KeyDown, (NSEvent e) => {
                 var flags = e.ModifierFlags;
-                if (((long)flags & (long)NSEventModifierMask.CommandKeyMask) != 0 && e.KeyCode == 38)
+                if ((flags & NSEventModifierMask.CommandKeyMask) != 0 && e.KeyCode == 38)
                 {
                     var mainMenu = NSApplication.SharedApplication.MainMenu;
                     mainMenu.AccessibilityPerformShowMenu();

@@ -110,8 +110,7 @@ namespace SydaDor.DataModel
 			get {
 				// The getter asks the system for the login item rather than reading the manager's
 				// Autostart flag.
-				bool startAtLogin = MacOSSpecific.HasStartAtLogin (NSBundle.MainBundle);
-				return(startAtLogin);
+				return MacOSSpecific.HasStartAtLogin (NSBundle.MainBundle);
 			}
 			set {
 				this.WillChangeValue ("Autostart");

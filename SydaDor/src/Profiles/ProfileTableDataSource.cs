@@ -25,8 +25,7 @@ namespace SydaDor.Profiles
 		{
 			this._settingsController = settingsController;
 
-			var pM = ProfileManager.getInstance ();
-			this.Profiles = pM.ProfilesList;
+			this.Profiles = ProfileManager.getInstance ().ProfilesList;
 		}
 
 		public void InformRowSelected(nint row)
@@ -38,7 +37,7 @@ namespace SydaDor.Profiles
 
 		public override nint GetRowCount (NSTableView tableView)
 		{
-			return (nint)this.Profiles.Count;
+			return this.Profiles.Count;
 		}
 	}
 }

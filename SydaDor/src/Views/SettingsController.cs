@@ -67,8 +67,7 @@ namespace SydaDor.Views
 		public void DidSelect(NSTabView tabView, NSTabViewItem item){
 			// The tab identifier becomes the suffix of the resource key, so identifier 2 gives the
 			// key tooltip.Settings.2.
-			string label = item.Identifier.ToString();
-			setupTooltip(label);
+			setupTooltip(item.Identifier.ToString());
 			// Rebuilds the start-account combo only when this tab is chosen and the profile list
 			// has changed since the last rebuild.
 			if (item.Label == "Start Einstellungen" && _profileListDirty) {
@@ -81,7 +80,7 @@ namespace SydaDor.Views
 			if (securityQuestion != null) {
 				securityQuestion.UsesDataSource = true;
 				securityQuestion.DataSource = new SecurityQuestionDataSource ();
-				securityQuestion.SelectItem((int)_appController.profileManager.questionIndex);
+				securityQuestion.SelectItem(_appController.profileManager.questionIndex);
 				if(ownQuestion!=null){
 					// Question index 0 stands for the parent's own question, so the free-text
 					// field is shown only for that index.
@@ -103,7 +102,7 @@ namespace SydaDor.Views
 				// switched on.
 				if (btnStartAsChild.State == NSCellStateValue.On) {
 					loginAccountCombo.Enabled = true;
-					loginAccountCombo.SelectItem ((int)profileManager.StartAsChildIndex);
+					loginAccountCombo.SelectItem (profileManager.StartAsChildIndex);
 					btnStartAsChild.State = NSCellStateValue.On;
 				} else {
 					loginAccountCombo.Enabled = false;
@@ -208,7 +207,7 @@ namespace SydaDor.Views
 		public new NSWindow Window
 		{
 			get {
-				return (NSWindow)base.Window;
+				return base.Window;
 			}
 		}
 
@@ -268,8 +267,7 @@ namespace SydaDor.Views
 		}
 		partial void easyLanguageAction (Foundation.NSObject sender)
 		{
-			AppController ac = _appController;
-			ac.openEasyLanguageDialog ( ressourceForEasyLanguage );
+			_appController.openEasyLanguageDialog ( ressourceForEasyLanguage );
 		}
 
 		partial void linkDatapolicy (Foundation.NSObject sender)

@@ -76,8 +76,7 @@ namespace SydaDor.Views.Accessibility
 
 		partial void easyLanguageAction (Foundation.NSObject sender)
 		{
-			AppController ac = _appController;
-			ac.openEasyLanguageDialog ( ressourceForEasyLanguage );
+			_appController.openEasyLanguageDialog ( ressourceForEasyLanguage );
 		}
 		partial void openAccessibilityAction (Foundation.NSObject sender)
 		{

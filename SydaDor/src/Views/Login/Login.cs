@@ -169,8 +169,8 @@ namespace SydaDor.Views.Login
 			shakePath.MoveToPoint (frame.GetMinX (), frame.GetMinY ());
 			for (int i = 0; i < numberOfShakes; i++)
 			{
-				shakePath.AddLineToPoint(frame.GetMinX() - frame.Size.Width * (nfloat)vigourOfShake, frame.GetMinY());
-				shakePath.AddLineToPoint(frame.GetMinX() + frame.Size.Width * (nfloat)vigourOfShake, frame.GetMinY());
+				shakePath.AddLineToPoint(frame.GetMinX() - frame.Size.Width * vigourOfShake, frame.GetMinY());
+				shakePath.AddLineToPoint(frame.GetMinX() + frame.Size.Width * vigourOfShake, frame.GetMinY());
 			}
 			shakePath.CloseSubpath ();
 			shakeAnimation.Path = shakePath;
@@ -196,8 +196,7 @@ namespace SydaDor.Views.Login
         [Action ("easyLanguageAction:")]
         void easyLanguageAction (NSObject sender)
         {
-			AppController appController = AppController.getInstance ();
-			appController.openEasyLanguageDialog (ressourceForEasyLanguage);
+			AppController.getInstance ().openEasyLanguageDialog (ressourceForEasyLanguage);
 		}
 
         [Action ("okAction:")]
@@ -215,7 +214,7 @@ namespace SydaDor.Views.Login
             // list is sent, never unmatched typed text.
             string name = loginCombobox.DataSource.ObjectValueForItem(loginCombobox, loginCombobox.SelectedIndex).ToString();
 
-            bool success = ProfileManager.getInstance().login(name, this.passwordText.StringValue.ToString());
+            bool success = ProfileManager.getInstance().login(name, this.passwordText.StringValue);
 
             // removal of password - security
             this.passwordText.StringValue = "";
@@ -440,8 +439,8 @@ namespace SydaDor.Views.Login
 			shakePath.MoveToPoint (frame.GetMinX (), frame.GetMinY ());
 			for (int i = 0; i < numberOfShakes; i++)
 			{
-				shakePath.AddLineToPoint(frame.GetMinX() - frame.Size.Width * (nfloat)vigourOfShake, frame.GetMinY());
-				shakePath.AddLineToPoint(frame.GetMinX() + frame.Size.Width * (nfloat)vigourOfShake, frame.GetMinY());
+				shakePath.AddLineToPoint(frame.GetMinX() - frame.Size.Width * vigourOfShake, frame.GetMinY());
+				shakePath.AddLineToPoint(frame.GetMinX() + frame.Size.Width * vigourOfShake, frame.GetMinY());
 			}
 			shakePath.CloseSubpath ();
 			shakeAnimation.Path = shakePath;
@@ -464,18 +463,15 @@ namespace SydaDor.Views.Login
         [Action ("easyLanguageAction:")]
         void easyLanguageAction (NSObject sender)
         {
-			AppController appController = _appController;
-			appController.openEasyLanguageDialog (ressourceForEasyLanguage);
+			_appController.openEasyLanguageDialog (ressourceForEasyLanguage);
         }
 
         [Action ("forgotPasswordAction:")]
         void forgotPasswordAction (NSObject sender)
         {
-            AppController appController = _appController;
-
 			// The login window closes before the recovery dialog is opened.
 			Window.Close ();
-            appController.passwordRecoveryDialog ();
+            _appController.passwordRecoveryDialog ();
         }
 
         [Action ("okAction:")]
@@ -483,7 +479,7 @@ namespace SydaDor.Views.Login
         {
 
 			// Only the password is checked; this dialog has no profile choice.
-			bool success = ProfileManager.getInstance().parentLogin(this.passwordText.StringValue.ToString());
+			bool success = ProfileManager.getInstance().parentLogin(this.passwordText.StringValue);
 
 			// removal of password - security
 			this.passwordText.StringValue = "";

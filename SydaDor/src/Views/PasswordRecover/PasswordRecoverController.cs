@@ -142,8 +142,7 @@ namespace SydaDor.Views.PasswordRecover
 
 		partial void easyLanguageAction (Foundation.NSObject sender)
 		{
-			AppController ac = _appController;
-			ac.openEasyLanguageDialog ( ressourceForEasyLanguage );
+			_appController.openEasyLanguageDialog ( ressourceForEasyLanguage );
 		}
 	}
 }

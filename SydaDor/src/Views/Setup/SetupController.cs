@@ -71,8 +71,6 @@ namespace SydaDor.Views.Setup
         {
             base.AwakeFromNib();
 
-            var profileManager = ProfileManager.getInstance();
-
             // The question combo is filled first. SetupModel is then set through its property, not
             // the field, so the nib's bindings are told about the new model.
             refreshSecurityQuestionComboDataSource ();
@@ -359,10 +357,9 @@ namespace SydaDor.Views.Setup
         [Action ("easyLanguageAction:")]
 		void easyLanguageAction (NSObject sender)
         {
-			AppController appController = AppController.getInstance ();
             // Passes the text setupTooltip stored, which is empty if the button outlet was
             // missing.
-            appController.openEasyLanguageDialog (ressourceForEasyLanguage);
+            AppController.getInstance ().openEasyLanguageDialog (ressourceForEasyLanguage);
         }
 
 		[Action ("LizenzAgreement:")]
