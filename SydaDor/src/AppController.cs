@@ -300,11 +300,18 @@ namespace SydaDor
             catch
             {
                 // Send alert for macOSX 10.8 and lower
-                NSAlert box = new NSAlert();
-                box.MessageText = heading;
-                box.InformativeText = txtMessage;
-                box.RunModal();
+                ShowAlert(txtMessage);
             }
+        }
+        /// <summary>
+        /// Shows the text in a modal alert headed with the app's name.
+        /// </summary>
+        protected void ShowAlert(String txtMessage)
+        {
+            NSAlert box = new NSAlert();
+            box.MessageText = AppResources.teldavik_dns;
+            box.InformativeText = txtMessage;
+            box.RunModal();
         }
         public ProfileManager profileManager
         {
@@ -529,10 +536,7 @@ namespace SydaDor
                     System.IO.Directory.Move(sourcePath, targetPath);
                     NSApplication.SharedApplication.Terminate(this);
                 } catch (Exception ex) {
-                    NSAlert box = new NSAlert();
-                    box.MessageText = AppResources.teldavik_dns;
-                    box.InformativeText = ex.Message;
-                    box.RunModal();
+                    ShowAlert(ex.Message);
                 }
             }
             else
