@@ -139,8 +139,11 @@ namespace CoreFoundation
                     if (field == null) return;
                     field.StringValue = arg;
                     var combo = control as NSComboBox;
-                    if (combo != null) combo.SelectItem(combo.ItemTexts().FindIndex(t => string.Equals(t, arg, StringComparison.OrdinalIgnoreCase)));
-                    if (combo != null) combo.StringValue = arg;
+                    if (combo != null)
+                    {
+                        combo.SelectItem(combo.ItemTexts().FindIndex(t => string.Equals(t, arg, StringComparison.OrdinalIgnoreCase)));
+                        combo.StringValue = arg;
+                    }
                     Binding.Push(control); field.EndEditing();
                     break;
                 case "select":

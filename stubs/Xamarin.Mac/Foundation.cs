@@ -171,21 +171,20 @@ namespace Foundation
     }
 
     /// <summary>Known folders for NSFileManager.GetUrls.</summary>
-    public enum NSSearchPathDirectory { TrashDirectory = 102, ApplicationSupportDirectory = 14 }
+    public enum NSSearchPathDirectory { TrashDirectory = 102 }
     /// <summary>Folder domains for NSFileManager.GetUrls.</summary>
-    public enum NSSearchPathDomain { User = 1, Local = 2 }
+    public enum NSSearchPathDomain { User = 1 }
 
     /// <summary>File manager.</summary>
     public class NSFileManager : NSObject
     {
         /// <summary>The shared file manager.</summary>
         public static NSFileManager DefaultManager { get; } = new NSFileManager();
-        /// <summary>Folders of a kind; the Trash is ~/.Trash (created).</summary>
+        /// <summary>The user's Trash folder, ~/.Trash (created).</summary>
         public NSUrl[] GetUrls(NSSearchPathDirectory directory, NSSearchPathDomain domains)
         {
             string home = Environment.GetEnvironmentVariable("HOME") ?? "/tmp";
-            string path = directory == NSSearchPathDirectory.TrashDirectory
-                ? System.IO.Path.Combine(home, ".Trash") : System.IO.Path.Combine(home, "Library/Application Support");
+            string path = System.IO.Path.Combine(home, ".Trash");
             Directory.CreateDirectory(path);
             return new[] { NSUrl.FromString(path) };
         }

@@ -1,8 +1,8 @@
 /*
  * Stand-in for Xamarin.Mac: the xib loader of the stand-in (in place of the nib loading of
- * AppKit). It reads the Interface Builder XML subset described in the plan: creates the objects,
- * builds the view and menu trees, sets outlets, remembers actions, makes the bindings and then
- * calls AwakeFromNib (File's Owner last). It also reads Info.plist.
+ * AppKit). It reads the part of Interface Builder's XML that the app's xibs use: creates the
+ * objects, builds the view and menu trees, sets outlets, remembers actions, makes the bindings
+ * and then calls AwakeFromNib (File's Owner last). It also reads Info.plist.
  */
 using System;
 using System.Collections.Generic;
