@@ -105,7 +105,7 @@ namespace SydaDor.Tests
         public void StartService()
         {
             Start("-s");
-            Assert(() => { try { using (new TcpClient("127.0.0.1", 50153)) return true; } catch (SocketException) { return false; } }, "service port");
+            Assert(() => { try { using (new TcpClient(SydaDorDaemonServer.Address, SydaDorDaemonServer.Port)) return true; } catch (SocketException) { return false; } }, "service port");
         }
 
         /// <summary>Waits until the output holds the text; false after the timeout.</summary>

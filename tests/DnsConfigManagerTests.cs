@@ -78,19 +78,9 @@ namespace SydaDor.Tests
             string expected = string.Join("\n", ageServers(Profile.AgeDefinition.FromYear16));
             Assert.Equal(expected, servers("Ethernet"));
 
-            var console = new StringWriter();
-            TextWriter before = Console.Out;
-            Console.SetOut(console);
-            try
-            {
-                menu.setDnsForAge(Profile.AgeDefinition.FromYear0, TestEnvironment.Resources);
-            }
-            finally
-            {
-                Console.SetOut(before);
-            }
+            string output = TestEnvironment.ConsoleOutput(() => menu.setDnsForAge(Profile.AgeDefinition.FromYear0, TestEnvironment.Resources));
             Assert.Equal(expected, servers("Wi-Fi"));
-            Assert.Contains("SydaDor service not reached", console.ToString());
+            Assert.Contains("SydaDor service not reached", output);
         }
     }
 }

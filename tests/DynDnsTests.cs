@@ -74,15 +74,6 @@ namespace SydaDor.Tests
             new WebClient().DownloadString(DynDnsTeldavik.BaseUrl + "updates").Split('\n').Where(l => l != "").ToList();
 
         /// <summary>What Console.WriteLine printed while action ran.</summary>
-        private static string console(Action action)
-        {
-            TextWriter old = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try { action(); } finally { Console.SetOut(old); }
-            return output.ToString();
-        }
-
         [Fact]
         public void DynDns_EnabledClientUpdatesDomainWithMachineAddress()
         {
@@ -107,7 +98,7 @@ namespace SydaDor.Tests
         public void DynDns_WrongPasswordIsReportedNotThrown()
         {
             setup("refused.example", "wrong", true);
-            string output = console(() => Assert.Null(Record.Exception(() => _client.RetrieveExternalIp(true, true))));
+            string output = TestEnvironment.ConsoleOutput(() => Assert.Null(Record.Exception(() => _client.RetrieveExternalIp(true, true))));
             Assert.Contains("badauth", output);
             Assert.DoesNotContain(updates(), l => l.StartsWith("refused.example"));
         }
@@ -127,7 +118,7 @@ namespace SydaDor.Tests
         [Fact]
         public void DynDns_SyncConfigurationDownloadsAndPrintsServedConfig()
         {
-            string output = console(() => new SyncConfiguration().testForNewConfiguration());
+            string output = TestEnvironment.ConsoleOutput(() => new SyncConfiguration().testForNewConfiguration());
             Assert.Contains("served-config", output);
         }
     }

@@ -43,13 +43,6 @@ namespace SydaDor.Tests
             output.Split('\n').Where(l => l.StartsWith("  " + name + " = ")).Select(l => l.Substring(name.Length + 5)).ToArray();
 
         /// <summary>The stored configuration as the app saved it.</summary>
-        private static TestProfileManager stored(AppRunner r)
-        {
-            TestProfileManager pm = TestEnvironment.Manager(true);
-            pm.load_serialized(r.ConfigFile);
-            return pm;
-        }
-
         [Fact]
         public void Settings_ProfilesAreAddedEditedAndRemoved()
         {
@@ -61,7 +54,7 @@ namespace SydaDor.Tests
                     shown(o, "ProfileTableView"));
                 Assert.StartsWith("#3 of", shown(o, "ageField")[1]);
                 Assert.Equal(3, o.Split('\n').Count(l => l.StartsWith("alert: Profil löschen?")));
-                Assert.Equal("Mia", stored(r).ProfilesList.Single().login);
+                Assert.Equal("Mia", TestEnvironment.Load(r.ConfigFile).ProfilesList.Single().login);
             }
         }
 
@@ -120,7 +113,7 @@ namespace SydaDor.Tests
                     "menu Als Kind anmelden\nmenu Als Eltern anmelden\ntype passwordText neu\nclick ok\n", "AdminLogin closed");
                 Assert.Equal(new[] { " [hidden]", "" }, shown(o, "ownQuestion"));
                 Assert.Equal(2, o.Split('\n').Count(l => l == "notification: SydaDor | Angemeldet als Elternteil"));
-                TestProfileManager pm = stored(r);
+                TestProfileManager pm = TestEnvironment.Load(r.ConfigFile);
                 Assert.Equal(new object[] { 0, "Wie heißt der Hund?", "Rex", false },
                     new object[] { pm.questionIndex, pm.ownQuestion, pm.answer, pm.useIPv6 });
             }
@@ -135,7 +128,7 @@ namespace SydaDor.Tests
                     "click useDynDNS\ntype txtDynDnsAccount kid\ntype dynDnsPassword secret\ntype dynDnsDomain settings.example\n" +
                     "select dynDnsInterval 5\nclick doneBtn\nmenu Als Kind anmelden\n", "Angemeldet als Mia");
                 Assert.Equal(new[] { "(NSView) [hidden]", "(NSView)", "(NSView) [hidden]" }, shown(o, "DynDnsView"));
-                TestProfileManager pm = stored(r);
+                TestProfileManager pm = TestEnvironment.Load(r.ConfigFile);
                 Assert.Equal(new object[] { true, "kid", "secret", "settings.example", 5 },
                     new object[] { pm.UseDynDns, pm.DynDnsLogin, pm.DynDnsPassword, pm.DynDnsDomain, pm.DynDnsInterval });
                 Assert.True(AppRunner.Poll(() => new WebClient().DownloadString(DynDnsTeldavik.BaseUrl + "updates")

@@ -21,13 +21,6 @@ namespace SydaDor.Tests
         }
 
         /// <summary>The stored configuration at a path, read by a fresh manager.</summary>
-        private static TestProfileManager load(string path)
-        {
-            TestProfileManager pm = TestEnvironment.Manager(true);
-            Assert.True(pm.load_serialized(path));
-            return pm;
-        }
-
         /// <summary>A runner; stored: the children Mia (6, no password, start profile) and Ben (12,
         /// "pw"), own question "Hund?" with answer "Bello", and what AppRunner.Stored adds.</summary>
         private static AppRunner app()
@@ -57,7 +50,7 @@ namespace SydaDor.Tests
                 Assert.Contains(res("passw_confirm"), alerts[3]);
                 Assert.StartsWith("alert: " + res("restart_message"), alerts[5]);
 
-                TestProfileManager pm = load(r.ConfigFile);
+                TestProfileManager pm = TestEnvironment.Load(r.ConfigFile);
                 Assert.Equal(Profile.AgeDefinition.FromYear16, pm.ProfilesList.Single().age);
                 Assert.Equal("0|Hund?|Bello", pm.questionIndex + "|" + pm.ownQuestion + "|" + pm.answer);
                 Assert.True(pm.parentLogin("abc"));
@@ -124,19 +117,19 @@ namespace SydaDor.Tests
         {
             using (AppRunner r = app())
             {
-                string token = load(r.ConfigFile).securityToken;
+                string token = TestEnvironment.Load(r.ConfigFile).securityToken;
                 var p = r.Start("", "menu logAdminItem\nclick forgotPassword\nshow\ntype answer Hasso\ntype password neu\nclick done\n");
                 Assert.True(r.WaitFor("animate: PasswordRecover"), r.Output);
                 Assert.Contains("  securityQuestion = Hund?\n", r.Output);
                 Assert.Contains("Support Token : " + token, r.Output);
-                Assert.True(load(r.ConfigFile).parentLogin("secret"));
+                Assert.True(TestEnvironment.Load(r.ConfigFile).parentLogin("secret"));
 
-                string answer = useSupportCode ? load(r.ConfigFile).ComputeTotp(token) : "Bello";
+                string answer = useSupportCode ? TestEnvironment.Load(r.ConfigFile).ComputeTotp(token) : "Bello";
                 p.StandardInput.Write("type answer " + answer + "\ntype password neu\nclick done\nmenu logAdminItem\ntype passwordText neu\nclick ok\n");
                 p.StandardInput.Flush();
                 Assert.True(r.WaitFor("notification: SydaDor | " + res("logged_in_as_parent")), r.Output);
                 Assert.Contains("window: PasswordRecover closed", r.Output);
-                Assert.True(load(r.ConfigFile).parentLogin("neu"));
+                Assert.True(TestEnvironment.Load(r.ConfigFile).parentLogin("neu"));
             }
         }
 

@@ -1,7 +1,8 @@
 /*
  * What every test shares: no parallel runs (the managers are singletons), a temporary HOME and
- * XDG_CONFIG_HOME instead of the user's folders, stubs/bin first on the PATH, and fresh
- * ProfileManagers on that folder.
+ * XDG_CONFIG_HOME instead of the user's folders, stubs/bin first on the PATH, fresh
+ * ProfileManagers on that folder or on a stored configuration, and what an action writes to the
+ * console.
  */
 using System;
 using System.IO;
@@ -71,6 +72,24 @@ namespace SydaDor.Tests
                 File.Delete(ConfigFile);
             }
             return new TestProfileManager();
+        }
+
+        /// <summary>A fresh manager that has read the configuration stored at a path.</summary>
+        public static TestProfileManager Load(string path)
+        {
+            TestProfileManager pm = Manager(true);
+            Assert.True(pm.load_serialized(path));
+            return pm;
+        }
+
+        /// <summary>What the action writes to the console.</summary>
+        public static string ConsoleOutput(Action action)
+        {
+            TextWriter old = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try { action(); } finally { Console.SetOut(old); }
+            return output.ToString();
         }
     }
 
